@@ -43,9 +43,8 @@ public static class GaltavelNetV1Builder
             // first 8 bytes of "GALTAVEL-ALL" follow.
             var broadcast = new byte[15];
             header.CopyTo(broadcast.AsSpan(0, GaltavelNetV1Command.Reset.Length));
-            // Only the first 8 bytes are copied. The span is exactly 8 bytes long, so CopyTo would
-            // throw if the source were longer, which makes this line throw as written.
-            Ascii.GetBytes("GALTAVEL-ALL").CopyTo(broadcast.AsSpan(7, 8));
+            // Only the first 8 bytes are copied, to fill the 8-byte span exactly.
+            Ascii.GetBytes("GALTAVEL-ALL").AsSpan(0, 8).CopyTo(broadcast.AsSpan(7, 8));
             return broadcast;
         }
         if (targetMac6B.Length != 6)

@@ -115,23 +115,23 @@ public static class DisplayTextBuilder
     {
         // Non-page messages always get page number 0, whatever PageNumber holds.
         var header = checked(new DisplayMessageHeader(
-            pageNumber: (byte)(request.Kind == DisplayTextKind.Page ? request.PageNumber : 0),
-            sectionNumber: (byte)request.SectionNumber,
-            repeatCount: ResolveRepeatCode(request.RepeatCount),
-            displayMethodBit: (byte)(request.DisplayMethod == DisplayMethod.Immediate ? 1 : 0),
-            encoding: request.Encoding,
-            fontSize: ResolveFontSizeCode(request.FontSize),
-            enterEffect: ResolveEffectCode(request.EnterEffect, request.EnterDirection),
-            exitEffect: ResolveEffectCode(request.ExitEffect, request.ExitDirection),
-            updateTimeBase: 0,
-            speed: (byte)request.Speed,
-            holdValue: ResolveHoldValue(request.HoldSeconds, request.HoldValue),
-            xStart: ResolveCoordinate(request.XStart),
-            yStart: ResolveCoordinate(request.YStart),
-            xEnd: ResolveCoordinate(request.XEnd),
-            yEnd: ResolveCoordinate(request.YEnd),
-            backgroundImage: (byte)request.BackgroundImage));
-        var run = new TextRun(safeText, ForegroundColorCode: ResolveColorCode(request.ForegroundColor), BackgroundColorCode: ResolveColorCode(request.BackgroundColor));
+            MsgType: (byte)(request.Kind == DisplayTextKind.Page ? request.PageNumber : 0),
+            Section: (byte)request.SectionNumber,
+            DisplayControl: ResolveRepeatCode(request.RepeatCount),
+            DisplayMethod: (byte)(request.DisplayMethod == DisplayMethod.Immediate ? 1 : 0),
+            CharCode: request.Encoding,
+            FontSize: ResolveFontSizeCode(request.FontSize),
+            EffectIn: ResolveEffectCode(request.EnterEffect, request.EnterDirection),
+            EffectOut: ResolveEffectCode(request.ExitEffect, request.ExitDirection),
+            Reserved: 0,
+            Speed: (byte)request.Speed,
+            HoldTime: ResolveHoldValue(request.HoldSeconds, request.HoldValue),
+            XStart: ResolveCoordinate(request.XStart),
+            YStart: ResolveCoordinate(request.YStart),
+            XEnd: ResolveCoordinate(request.XEnd),
+            YEnd: ResolveCoordinate(request.YEnd),
+            BgImage: (byte)request.BackgroundImage));
+        var run = new TextRun(safeText, DefaultFg: ResolveColorCode(request.ForegroundColor), DefaultBg: ResolveColorCode(request.BackgroundColor));
         return new DisplayMessageSpec(header, run, ResolveFontGroup(request.FontGroup));
     }
 
