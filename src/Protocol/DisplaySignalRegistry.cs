@@ -60,8 +60,8 @@ public static class DisplaySignalRegistry
     };
 
     /// <summary>
-    /// Keys here are not guaranteed to match AsciiMap: "08D-P64D1S41 - 11" has spaces and
-    /// "08D-P64D1S71" has no entry, so a name can resolve in one map and return null in the other.
+    /// Keys here are not guaranteed to match AsciiMap: "08D-P64D1S71" has no entry, so a name can
+    /// resolve in one map and return null in the other.
     /// </summary>
     private static readonly Dictionary<string, string> HexMap = new()
     {
@@ -70,7 +70,7 @@ public static class DisplaySignalRegistry
         ["16D-P16D1S11"]            = "00 07 49 00 10 01 11",
         ["16D-P16D1S21"]            = "00 07 49 00 10 01 21",
         ["16D-P16D1S31"]            = "00 07 49 00 10 01 31",
-        ["16D-P16D1S41"]            = "00 07 49 00 10 01 01",
+        ["16D-P16D1S41"]            = "00 07 49 00 10 01 41",
         ["08D-P16D2S10-1^9"]        = "00 07 49 00 08 02 10",
         ["08D-P16D2S11-1^9"]        = "00 07 49 00 08 02 11",
         ["08D-P16D2S21"]            = "00 07 49 00 08 02 21",
@@ -84,7 +84,7 @@ public static class DisplaySignalRegistry
         ["08D-P32D1S32"]            = "00 07 49 00 08 01 32",
         ["08D-P64D1S21"]            = "00 07 49 00 08 01 21",
         ["08D-P64D1S31"]            = "00 07 49 00 08 01 31",
-        ["08D-P64D1S41 - 11"]       = "00 07 49 00 08 01 41",
+        ["08D-P64D1S41-11"]         = "00 07 49 00 08 01 41",
         ["08D-P64D1S61"]            = "00 07 49 00 08 01 61",
         ["08D-P64D1S91-11"]         = "00 07 49 00 08 01 91",
         ["08D-P128D1S42"]           = "00 07 49 00 08 01 42",

@@ -131,9 +131,8 @@ internal static class UserFontEscape
             }
 
             atoms.Append(expanded);
-            // One colour byte per atom, while one atom may expand to several characters, so the
-            // counts can diverge.
-            colorList.Add(colorByte);
+            // An atom may expand to several characters, so each of them takes the atom's colour byte.
+            colorList.AddRange(Enumerable.Repeat(colorByte, expanded.Length));
             i += pairLen;
         }
 
@@ -150,7 +149,7 @@ internal static class UserFontEscape
 
     private static bool IsValidHexField(string field)
     {
-        if (field.Length == 0) return false;
+        if (field.Length is 0 or > 2) return false;
         foreach (var c in field)
             if (!char.IsAsciiHexDigit(c)) return false;
         return true;

@@ -65,6 +65,14 @@ public class MessagePayloadBuilderTests
     }
 
     [Fact]
+    public void ReconstructWithEscapeFallback_GivesEveryCharOfAnEscapeItsColour()
+    {
+        Assert.True(UserFontEscape.TryReconstructWithEscapeFallback([1, 2], "^A"u8, 2, out var text, out var colors, out _));
+        Assert.Equal("^[5E^]A", text);
+        Assert.Equal(new byte[] { 1, 1, 1, 1, 1, 1, 2 }, colors);
+    }
+
+    [Fact]
     public void Build_UsesLowNibbleOfCharColors_AndRefusesWideCodes()
     {
         Assert.Equal(new byte[] { 0x25, 0x23, 0x41, 0x42 }, Body(Spec("AB", colors: [5, 0x13])));
