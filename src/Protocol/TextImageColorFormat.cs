@@ -12,6 +12,4 @@ public enum TextImageColorFormat : byte
     Rgb332 = 1,
     Rgb565 = 2,
     Rgb888 = 3,
-    /// <summary>Format byte of the legacy DAT image header; not a board cf value.</summary>
-    Mono = 4,
 }

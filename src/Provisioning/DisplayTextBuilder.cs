@@ -142,7 +142,7 @@ public static class DisplayTextBuilder
     private static void Validate(DisplayTextRequest request)
     {
         if (!Uri.IsHexDigit(request.Address)) throw new ArgumentOutOfRangeException(nameof(request.Address), "Address must be a single hex digit.");
-        if (request.PageNumber is < 1 or > 10) throw new ArgumentOutOfRangeException(nameof(request.PageNumber), "PageNumber must be 1..10.");
+        if (request.Kind == DisplayTextKind.Page && request.PageNumber is < 1 or > 10) throw new ArgumentOutOfRangeException(nameof(request.PageNumber), "PageNumber must be 1..10.");
         if (request.SectionNumber is < 0 or > 3) throw new ArgumentOutOfRangeException(nameof(request.SectionNumber), "SectionNumber must be 0..3.");
         if (request.Speed is < 0 or > 99) throw new ArgumentOutOfRangeException(nameof(request.Speed), "Speed must be 0..99 for ASCII text.");
         if (request.BackgroundImage is < 0 or > 255) throw new ArgumentOutOfRangeException(nameof(request.BackgroundImage), "BackgroundImage must be 0..255.");

@@ -26,7 +26,7 @@ public static class LegacyDatBuilder
             request.Height,
             colorCount: 3,
             frameCount: request.FrameCount,
-            colorFormat: TextImageColorFormat.Mono);
+            colorFormat: TextImageColorFormat.Rgb332);
 
         // The file image is the header followed by one byte per pixel for every frame, with no
         // padding between them.

@@ -116,7 +116,7 @@ public class LegacyDatBuilderTests
 
         Assert.Equal(256, result.Rgb332.Length);
         Assert.Equal(new byte[] { 0xE0, 0x03, 0xFF, 0x88, 0x00 }, result.Rgb332[..5]);
-        Assert.Equal(new byte[] { 16, 0, 16, 0, 3, (byte)TextImageColorFormat.Mono, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, result.HeaderBytes);
+        Assert.Equal(new byte[] { 16, 0, 16, 0, 3, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, result.HeaderBytes);
         Assert.Equal(result.HeaderBytes.Concat(result.Rgb332), result.DatBytes);
     }
 
