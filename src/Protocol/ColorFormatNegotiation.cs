@@ -1,6 +1,6 @@
 namespace BriteRio.Protocol;
 
-/// <summary>k64-text-display-plan §4.3/§9.4 WAVE 1-6 — 색상 모드([설정 DB] 텍스트TAG KEY colorMode, 0=8색/1=16색)와 보드 상한(GBDR 응답 cf필드)의 교차 검증. conv는 cf 0~3으로 상한·하한을 무조건 클램프한다(tConversionBTS_LED() — minFormat<0⇒0, BUILD>maxFormat⇒maxFormat). TD 보드 cf=3(RGB:888) 실응답 확인(wire-grammar Ref Q6 2026-05-16).</summary>
+/// <summary>색상 모드([설정 DB] 텍스트TAG KEY colorMode, 0=8색/1=16색)와 보드 상한(GBDR 응답 cf필드)의 교차 검증. conv는 cf 0~3으로 상한·하한을 무조건 클램프한다(tConversionBTS_LED() — minFormat<0⇒0, BUILD>maxFormat⇒maxFormat). TD 보드 cf=3(RGB:888) 실응답 확인(2026-05-16).</summary>
 public static class ColorFormatNegotiation
 {
     /// <summary>GBDR esle I7BI01 응답의 cf 표기 → conv SELECT_COLOR BUILD(0~3). 16진 0~3 또는 "BGR:233"/"RGB:332"/"RGB:565"/"RGB:888" 모두 인식, 그 외 null.</summary>

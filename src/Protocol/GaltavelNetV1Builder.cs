@@ -61,7 +61,7 @@ public static class GaltavelNetV1Builder
         return frame;
     }
 
-    /// <summary>INFO_W + 12B (A-2 RESET 안전선 하 발송 가능) — `_docs/briterio.md` §3.6</summary>
+    /// <summary>INFO_W + 12B (RESET 안전선 하 발송 가능) — `_docs/briterio.md` §3.6</summary>
     public static byte[] BuildInfoWrite(ReadOnlySpan<byte> info12B)
     {
         if (info12B.Length != 12)
