@@ -1,6 +1,5 @@
 using System;
-using System.Runtime.CompilerServices;
-using System.Diagnostics.CodeAnalysis;
+using BriteRio.Protocol;
 
 namespace BriteRio.Model;
 
@@ -32,7 +31,7 @@ public record DisplayMessageHeader(
 /// </summary>
 public record TextRun(
     string Text,
-    BriteRio.Protocol.NormalizedCharColors? CharColors = null,
+    NormalizedCharColors? CharColors = null,
     byte DefaultFg = 1,
     byte DefaultBg = 2
 );
@@ -102,7 +101,7 @@ public static class DisplayMessageSpecStructuralComparer
         // Text is compared ordinally, so case or culture differences count as a mismatch; colours
         // go through normalized equivalence rather than record equality.
         return string.Equals(a.Text, b.Text, StringComparison.Ordinal) &&
-               BriteRio.Protocol.NormalizedCharColorsEquivalence.EquivalentTo(a.CharColors, b.CharColors) &&
+               NormalizedCharColorsEquivalence.EquivalentTo(a.CharColors, b.CharColors) &&
                a.DefaultFg == b.DefaultFg &&
                a.DefaultBg == b.DefaultBg;
     }

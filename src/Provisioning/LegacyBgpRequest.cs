@@ -1,6 +1,3 @@
-using System.Text.Json;
-using BriteRio.Model;
-
 namespace BriteRio.Provisioning;
 
 /// <summary>

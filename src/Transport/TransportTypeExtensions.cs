@@ -1,5 +1,3 @@
-using BriteRio.Protocol;
-
 namespace BriteRio.Transport;
 
 /// <summary>
@@ -11,13 +9,13 @@ public static class TransportTypeExtensions
     /// Only the TCP client, TCP server and UDP transports count as network; every other value
     /// returns false.
     /// </summary>
-    public static bool IsNetworkTransport(this global::BriteRio.Transport.TransportType type)
+    public static bool IsNetworkTransport(this TransportType type)
     {
         return type switch
         {
-            global::BriteRio.Transport.TransportType.TcpClient => true,
-            global::BriteRio.Transport.TransportType.TcpServer => true,
-            global::BriteRio.Transport.TransportType.Udp => true,
+            TransportType.TcpClient => true,
+            TransportType.TcpServer => true,
+            TransportType.Udp => true,
             _ => false
         };
     }
