@@ -20,7 +20,7 @@ public static class GaltavelNetV2Constants
 public static class GaltavelNetV2Framer
 {
     /// <summary>1바이트 magic(0xDB).</summary>
-    public const byte Magic = 0xDB;
+    public const byte Magic = GaltavelNetV2Constants.Magic;
     /// <summary>
     /// The length field is big-endian in frame bytes 3 and 4.
     /// </summary>

@@ -70,8 +70,8 @@ public static class MessagePayloadBuilder
             return ms.ToArray();
         }
 
-        // Any char code other than zero is treated as UTF-16BE; zero selects EUC-KR.
-        bool isUtf16 = (byte)header.CharCode != 0;
+        // Any char code other than EucKrCommon is treated as UTF-16BE.
+        bool isUtf16 = header.CharCode != CharCode.EucKrCommon;
 
         byte fontGroupAdd = (byte)spec.FontGroup;
         int defaultFg = run.DefaultFg & 0xF;

@@ -165,6 +165,6 @@ public static class PacketBuilder
     /// </summary>
     public static byte[] BuildHex(HexCommand cmd, ReadOnlySpan<byte> data)
     {
-        return BuildHex((byte)0x00, cmd, data);
+        return BuildHex(0, cmd, data);
     }
 }

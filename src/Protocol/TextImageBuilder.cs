@@ -102,7 +102,7 @@ public static class TextImageBuilder
         var bytes = new byte[1 + 9 + 70 + 1024]; // = 1104
         // Both chunk kinds start with the same header byte; the receiver tells first from
         // follow-on chunks some other way, not by this byte.
-        bytes[0] = 146;
+        bytes[0] = TextImageOpcode.FileChunk;
         meta9B.CopyTo(bytes.AsSpan(1, 9));
         fileName70B.CopyTo(bytes.AsSpan(10, 70));
         // Data sits at offset 80 only in the first chunk because the 70-byte fileName precedes it.
@@ -127,7 +127,7 @@ public static class TextImageBuilder
         }
 
         var bytes = new byte[1 + 9 + 1024]; // = 1034
-        bytes[0] = 146;
+        bytes[0] = TextImageOpcode.FileChunk;
         meta9B.CopyTo(bytes.AsSpan(1, 9));
         // Without a fileName the data moves up to offset 10, directly after the meta.
         data1024B.CopyTo(bytes.AsSpan(10, 1024));
