@@ -27,9 +27,9 @@ public static class MessagePayloadBuilder
     public static byte[] Build(DisplayMessageSpec spec)
     {
         // K64 태그 색 코드(0x100 이상)는 HEX 페이로드로 표현할 수 없으므로 차단합니다.
-        if (spec.Run.CharColors is { } cc_guard)
+        if (spec.Run.CharColors is { } guardedColors)
         {
-            foreach (var c in cc_guard.Colors)
+            foreach (var c in guardedColors.Colors)
             {
                 // Only the low 4 bits of each colour fit in the attribute byte, so codes of 0x100
                 // and above are refused rather than silently truncated.

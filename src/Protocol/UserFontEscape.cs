@@ -89,7 +89,7 @@ internal static class UserFontEscape
         out string text, out byte[] colorBytes, out ParseError error)
     {
         // Walk the text half, escaping bytes that cannot be decoded
-        var atoms = new StringBuilder();
+        var textBuilder = new StringBuilder();
         var colorList = new List<byte>();
         var i = 0;
         while (i < halfLen)
@@ -130,14 +130,14 @@ internal static class UserFontEscape
                     : FormatPair(byteVal, textRegion[i + 1]);
             }
 
-            atoms.Append(expanded);
+            textBuilder.Append(expanded);
             // An atom may expand to several characters, so each of them takes the atom's colour byte.
             colorList.AddRange(Enumerable.Repeat(colorByte, expanded.Length));
             i += pairLen;
         }
 
         // Build color values matching the text length
-        text = atoms.ToString();
+        text = textBuilder.ToString();
         var c = new byte[text.Length];
 
         for (var j = 0; j < c.Length; j++)
