@@ -136,13 +136,9 @@ internal static class UserFontEscape
             i += pairLen;
         }
 
-        // Build color values matching the text length
+        // colorList already holds one colour byte per text character
         text = textBuilder.ToString();
-        var c = new byte[text.Length];
-
-        for (var j = 0; j < c.Length; j++)
-            c[j] = j < colorList.Count ? colorList[j] : colorList[^1];
-        colorBytes = c;
+        colorBytes = colorList.ToArray();
         error = ParseError.None;
         return true;
     }
